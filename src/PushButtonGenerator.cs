@@ -5,7 +5,7 @@ namespace FaceGym
 {
     public enum PushButtonTextureID
     {
-        Exit, Start, Pause, Resume, Home, Settings, Reset
+        Exit, Start, Pause, Resume, Home, Settings, Reset, Play, Quit, Quit_Yes, Quit_No, Restart, Skip
     };
 
     public class PushButtonGenerator : MonoBehaviour
