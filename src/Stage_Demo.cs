@@ -11,6 +11,7 @@ namespace FaceGym
 
         private List<PushButton> PushButtons = new List<PushButton>();
         private List<PushButton> PushButtons_Confirm = new List<PushButton>();
+        private List<HandHeldItemIdx> tmpHandHeldItemIdxList;
 
         public override void StageStart()
         {
@@ -50,7 +51,7 @@ namespace FaceGym
             }
             else
             {
-                pm.handHeldItemManager.EnableHandHeldItems();
+                pm.handHeldItemManager.EnableHandHeldItems(tmpHandHeldItemIdxList.ToArray());
                 var tmpActions = pm.controllerInputManager.InputInfos[InputType.TriggerClick].Actions;
                 tmpActions[KeyType.PressDown] += HandleTriggerClick;
                 pm.controllerTextManager.enabled = true;
@@ -126,7 +127,7 @@ namespace FaceGym
                 pm.controllerTextManager.SetControllerText(ControllerTextType.Trigger, "[Trigger]\nSwitch Hand Held Items");
                 // Item order here is the order the trigger cycles through; optional items are left
                 // out when their feature or lip tracking is unavailable.
-                List<HandHeldItemIdx> tmpHandHeldItemIdxList = new List<HandHeldItemIdx>();
+                tmpHandHeldItemIdxList = new List<HandHeldItemIdx>();
                 if (pm.gameManager.enableEyeBoundVisualizer) tmpHandHeldItemIdxList.Add(HandHeldItemIdx.EyeBoundVisualizer);
                 tmpHandHeldItemIdxList.Add(HandHeldItemIdx.HandHeldMirror);
                 if (pm.stageManager.lipResult == StageManager.AnipalResult.Success) tmpHandHeldItemIdxList.Add(HandHeldItemIdx.LipRenderTexture);
@@ -144,6 +145,7 @@ namespace FaceGym
             {
                 // Assumes the stage was started, since sound is only assigned in the on branch.
                 sound.Stop();
+                pm.gameManager.isGamePaused = false;
                 pm.controllerTextManager.HideControllerText(ControllerTextType.All);
                 PushButtons.Hide();
                 pm.handHeldItemManager.DisableAllHandHeldItems();
@@ -165,6 +167,7 @@ namespace FaceGym
             PushButtons.Show();
             PushButtons_Confirm.Hide();
             pm.pushButtonGenerator.ToggleVisibility();
+            pm.gameManager.PauseGame();
             if (pm.stageManager.eyeResult != StageManager.AnipalResult.Success)
             {
                 ToggleLaserPointer();
