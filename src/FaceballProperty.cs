@@ -239,11 +239,11 @@ namespace FaceGym
                 if (FaceballPresets.Count == 0)
                 {
                     // From Beginner the search steps upward (0, 1, 2, 0); from other levels it
-                    // steps downward.
+                    // steps downward and wraps (2, 1, 0, 2).
                     if ((int)difficulty == 0)
                         tempDifficulty = (tempDifficulty + 1) % 3;
                     else
-                        tempDifficulty = (tempDifficulty - 1) % 3;
+                        tempDifficulty = (tempDifficulty + 2) % 3;
                     FaceballPresets = new List<Faceball>(FaceballPresetGroups[(Difficulty)tempDifficulty]);
                 }
 
