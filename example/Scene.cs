@@ -262,6 +262,11 @@ namespace FaceGym.Example
                 lines.Add("button " + ButtonName(button) + Brightness(button));
             foreach (var bulb in pm.mirror.lightBuibs.Where(b => b.gameObject.activeInHierarchy && Brightness(b) != ""))
                 lines.Add("bulb " + bulb.name + Brightness(bulb));
+            if (pm.mirror.isActiveAndEnabled)
+                lines.Add("mirror at " + pm.mirror.transform.position + " facing " + pm.mirror.transform.forward);
+            var playing = GameObject.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name);
+            var oneShots = AudioSource.PlayedClips.GroupBy(c => c.name).Select(g => g.Key + " x" + g.Count());
+            lines.Add("sounds playing: " + string.Join(", ", playing) + "; one-shots so far: " + string.Join(", ", oneShots));
             if (GameObject.FindObjectOfType<LaserPointer>() != null)
                 lines.Add("laser pointer: on");
             var balls = Faceballs();

@@ -225,8 +225,10 @@ namespace FaceGym.Tests
             Play();
             Assert.Equal(6, scene.Faceballs().Count);
             Assert.Equal(7, GameObject.FindObjectsOfType<Avatar>().Length);
+            scene.Seconds(0.5f);
+            Assert.NotEmpty(Scene.Weights(GameObject.FindObjectsOfType<Avatar>().Single(a => a.name == "Avatar0")));
             Assert.Equal("12", Text("PoolTimer"));
-            scene.Seconds(2);
+            scene.Seconds(1.5f);
             Assert.Equal("10", Text("PoolTimer"));
 
             scene.Click("menu");
