@@ -276,11 +276,13 @@ namespace FaceGym.Example
                 lines.Add("faceball " + (i + 1) + ": eyes " + mat.GetTexture("_EyeTex_L")?.name + "/" + mat.GetTexture("_EyeTex_R")?.name
                     + ", mouth " + mat.GetTexture("_MouthTex")?.name + (mat.GetFloat("_DessolveAmount") > 0 ? " (dissolving)" : ""));
             }
-            foreach (var eyeBound in new[] { "Left", "Right" }.Select(side => (side, field: (EyeBoundProperty)Field(pm.eyeBoundVisualizer, side.ToLower() + "EyeBound"))))
+            if (pm.eyeBoundVisualizer.isActiveAndEnabled)
             {
-                if (!pm.eyeBoundVisualizer.isActiveAndEnabled) break;
-                var p = eyeBound.field;
-                lines.Add("eye bound " + eyeBound.side + ": " + (p.valid ? "pupil " + p.pupilImage.rectTransform.anchoredPosition + (p.aligned ? "" : " (warning)") : "not tracked"));
+                foreach (var side in new[] { "Left", "Right" })
+                {
+                    var p = (EyeBoundProperty)Field(pm.eyeBoundVisualizer, side.ToLower() + "EyeBound");
+                    lines.Add("eye bound " + side + ": " + (p.valid ? "pupil " + p.pupilImage.rectTransform.anchoredPosition + (p.aligned ? "" : " (warning)") : "not tracked"));
+                }
             }
             var lipTexture = Find("LipRenderTexture")?.GetComponent<Renderer>().material.mainTexture as Texture2D;
             if (lipTexture != null)
