@@ -66,8 +66,11 @@ namespace FaceGym.Example
             Add<Camera>(head);
             pm.AttachPoint_Head = head;
             pm.AttachPoint_HeadForward = Go("HeadForward", null, new Vector3(0, 1.6f, 0.6f));
+            pm.AttachPoint_HeadForward.transform.rotation = Quaternion.Euler(0, 180, 0);
             hand = Go("Hand", null, new Vector3(0.2f, 1.2f, 0.3f));
             pm.AttachPoint_Hand = hand;
+            // On the hand, the grip recentres what sits in front of the user in every stage.
+            Add<ResetMirrorPosition>(hand);
 
             var controllerTexts = Go("ControllerTexts", hand.transform);
             pm.controllerTextManager = Add<ControllerTextManager>(controllerTexts, ("ControllerTexts", new List<Text>()
@@ -130,7 +133,6 @@ namespace FaceGym.Example
             stereoRenderer.SetActive(false);
             pm.mirror = Add<Mirror>(mirror, ("StereoRenderer", Add<StereoRenderer>(stereoRenderer)), ("lightBulbMaterial", bulbMat),
                 ("StereoRendererIgnore", new List<GameObject>()), ("lightBulbRing", ring), ("lightBuibs", bulbs));
-            Add<ResetMirrorPosition>(mirror);
         }
 
         private void BuildHandHeldItems()
@@ -179,12 +181,15 @@ namespace FaceGym.Example
             Renderer(faceballPrefab, faceballMat);
             EngineLoop.MakePrefab(faceballPrefab);
 
-            var props = Go("PoolProps");
+            // The pool stands in front of the user, its back to the user, so its balls and avatars,
+            // turned 180 degrees on its base, face the user.
+            var props = Go("PoolProps", pm.AttachPoint_HeadForward.transform, new Vector3(0, -0.1f, 0));
+            props.transform.localRotation = Quaternion.Euler(0, 180, 0);
             props.SetActive(false);
             var stages = Go("Stages");
             var pool = Add<Stage_FaceballPool>(Go("Stage_FaceballPool", stages.transform),
                 ("TimerText", Label("PoolTimer", props)), ("difficultyText", Label("PoolDifficulty", props)),
-                ("FaceBallPrefab", faceballPrefab), ("Base", Go("PoolBase", props.transform, new Vector3(0, 1.5f, 1.2f))), ("Props", props));
+                ("FaceBallPrefab", faceballPrefab), ("Base", Go("PoolBase", props.transform)), ("Props", props));
 
             var gameBall = Go("GameFaceball", null, new Vector3(0, 1.5f, 0.9f));
             gameBall.SetActive(false);
@@ -264,6 +269,9 @@ namespace FaceGym.Example
                 lines.Add("bulb " + bulb.name + Brightness(bulb));
             if (pm.mirror.isActiveAndEnabled)
                 lines.Add("mirror at " + pm.mirror.transform.position + " facing " + pm.mirror.transform.forward);
+            var poolBase = ((GameObject)Field(GameObject.FindObjectOfType<Stage_FaceballPool>(), "Base")).transform;
+            if (poolBase.gameObject.activeInHierarchy)
+                lines.Add("pool at " + poolBase.position + " facing " + -poolBase.forward);
             var playing = GameObject.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name);
             var oneShots = AudioSource.PlayedClips.GroupBy(c => c.name).Select(g => g.Key + " x" + g.Count());
             lines.Add("sounds playing: " + string.Join(", ", playing) + "; one-shots so far: " + string.Join(", ", oneShots));
@@ -310,7 +318,7 @@ namespace FaceGym.Example
         /// <summary>The pool's or the game's faceballs that are shown.</summary>
         public List<Renderer> Faceballs()
             => GameObject.FindObjectsOfType<Renderer>().Where(r => r.gameObject.name.StartsWith("Faceball") || r.gameObject.name == "GameFaceball")
-                .OrderBy(r => r.transform.position.x).ToList();
+                .OrderBy(r => r.transform.localPosition.x).ToList();
 
         public static object Field(object target, string name)
         {

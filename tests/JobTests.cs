@@ -231,6 +231,15 @@ namespace FaceGym.Tests
             scene.Seconds(1.5f);
             Assert.Equal("10", Text("PoolTimer"));
 
+            scene.head.transform.position = new Vector3(1, 1.6f, 0);
+            scene.head.transform.rotation = Quaternion.Euler(0, 90, 0);
+            scene.Click("grip");
+            Assert.Contains("pool at (1.60, 1.50, 0.00) facing (-1.00", scene.Show());
+            var poolBase = scene.Faceballs()[0].transform.parent;
+            Assert.Equal(12, poolBase.childCount);
+            for (int i = 0; i < poolBase.childCount; i++)
+                Assert.True(Vector3.Angle(poolBase.GetChild(i).forward, scene.head.transform.position - poolBase.GetChild(i).position) < 60);
+
             scene.Click("menu");
             scene.Seconds(1);
             Assert.Equal("10", Text("PoolTimer"));
