@@ -236,7 +236,8 @@ namespace FaceGym
 
             while (FaceballPool.Count < 6)
             {
-                if (FaceballPresets.Count == 0)
+                // Steps on past empty groups; three steps reach every group.
+                for (int step = 0; FaceballPresets.Count == 0 && step < 3; step++)
                 {
                     // From Beginner the search steps upward (0, 1, 2, 0); from other levels it
                     // steps downward and wraps (2, 1, 0, 2).

@@ -58,7 +58,7 @@ namespace FaceGym.Tests
         }
 
         [Fact]
-        public void FaceballPool_FromStandardWrapsPastBeginnerToManiac()
+        public void FaceballPool_FromStandardWrapsPastBeginnerToManiacAndStepsPastEmptyGroups()
         {
             Load();
             pm.faceballProperty.EyePresets = FaceballPresets.EyePresets().Where(p => p.Name == "Forward" || p.Name == "WinkLeft").ToList();
@@ -67,6 +67,13 @@ namespace FaceGym.Tests
             var pool = pm.faceballProperty.GenerateFaceballPool(6);
             Assert.Equal(6, pool.Count);
             Assert.Contains(pool, f => f.difficulty == Difficulty.Maniac);
+
+            // With no difficult preset, Maniac and the Standard it falls back to are both empty.
+            pm.faceballProperty.EyePresets = FaceballPresets.EyePresets().Where(p => !p.isDifficult).ToList();
+            pm.faceballProperty.LipPresets = FaceballPresets.LipPresets().Where(p => !p.isDifficult).ToList();
+            pm.faceballProperty.difficulty = Difficulty.Maniac;
+            pool = pm.faceballProperty.GenerateFaceballPool(6);
+            Assert.Equal(6, pool.Count(f => f.difficulty == Difficulty.Beginner));
         }
 
         [Fact]
