@@ -249,8 +249,8 @@ namespace FaceGym
                 }
 
                 // With the int overload the upper bound is exclusive, so a list of 4 yields
-                // indices 0 to 2.
-                int idx = UnityEngine.Random.Range(0, FaceballPresets.Count - 1);
+                // indices 0 to 3.
+                int idx = UnityEngine.Random.Range(0, FaceballPresets.Count);
                 FaceballPool.Add(FaceballPresets[idx]);
                 // Removing the drawn entry stops the same faceball from appearing twice from one
                 // group.
