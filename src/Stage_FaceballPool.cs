@@ -208,7 +208,7 @@ namespace FaceGym
                     yield return new WaitForEndOfFrame();
                     continue;
                 }
-                for (int i = 0; i < faceballCount; i++)
+                for (int i = 0; i < FaceballPool.Count; i++)
                 {
                     // Collects half the tolerance range of each mouth-corner shape so blinking
                     // below can avoid overriding shapes the target already drives.
