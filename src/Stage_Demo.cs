@@ -116,6 +116,13 @@ namespace FaceGym
             {
                 // Push buttons start hidden; the menu button reveals them.
                 pm.pushButtonGenerator.SetVisibility(false);
+                // So does the laser pointer, which a Play by pointer leaves on for the game stages'
+                // buttons.
+                if (pm.stageManager.eyeResult != StageManager.AnipalResult.Success)
+                {
+                    laserPointer.SetActive(false);
+                    pm.controllerTextManager.enabled = true;
+                }
                 sound = pm.soundManager.Play("Ambient", 0.5f);
                 if (pm.stageManager.eyeResult == StageManager.AnipalResult.Success)
                 {

@@ -107,6 +107,20 @@ namespace FaceGym.Tests
             Assert.NotNull(scene.Find("TriggerLabel"));
             scene.Click("trigger");
             Assert.NotNull(scene.Find("HandHeldMirror"));
+
+            // Left on through the pool for its buttons, the pointer starts off again in the Demo.
+            scene.Click("menu");
+            scene.Point(Button("Play"));
+            scene.Seconds(3);
+            scene.Click("menu");
+            scene.Point(Button("Restart"));
+            scene.Seconds(3);
+            Assert.Equal(StageIndex.Demo, pm.stageManager.currentStageIndex);
+            Assert.Null(GameObject.FindObjectOfType<LaserPointer>());
+            scene.Click("menu");
+            scene.Click("menu");
+            scene.Click("trigger");
+            Assert.NotNull(scene.Find("HandHeldMirror"));
         }
 
         [Fact]
