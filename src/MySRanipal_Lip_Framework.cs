@@ -62,7 +62,7 @@ namespace FaceGym
             if (EnableLipVersion == SupportedLipVersion.version1)
             {
 
-                WorkingStatus = SRanipal_API.Initial(SRanipal_Lip_v2.ANIPAL_TYPE_LIP_V2, System.IntPtr.Zero);
+                WorkingStatus = SRanipal_API.Initial(SRanipal_Lip_v1.ANIPAL_TYPE_LIP, System.IntPtr.Zero);
                 if (WorkingStatus == Error.WORK)
                 {
                     Debug.Log("[SRanipal] Initial Lip : " + WorkingStatus);

@@ -49,7 +49,7 @@ namespace ViveSR.anipal
     {
         public static Error Initial(int anipalType, IntPtr config)
         {
-            if (anipalType == Lip.SRanipal_Lip_v2.ANIPAL_TYPE_LIP_V2)
+            if (anipalType == Lip.SRanipal_Lip_v1.ANIPAL_TYPE_LIP || anipalType == Lip.SRanipal_Lip_v2.ANIPAL_TYPE_LIP_V2)
                 return Headset.LipSupported ? Error.WORK : Error.FAILED;
             return Headset.EyeSupported ? Error.WORK : Error.NOT_SUPPORT_EYE_TRACKING;
         }
@@ -166,6 +166,11 @@ namespace ViveSR.anipal.Lip
         public SupportedLipVersion EnableLipVersion = SupportedLipVersion.version2;
 
         public void StopFramework() => Status = FrameworkStatus.STOP;
+    }
+
+    public static class SRanipal_Lip_v1
+    {
+        public const int ANIPAL_TYPE_LIP = 1;
     }
 
     public static class SRanipal_Lip_v2
