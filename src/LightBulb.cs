@@ -32,7 +32,6 @@ namespace FaceGym
         public void Charge()
         {
             enabled = true;
-            isCharing = true;
 
             // The material is copied on first charge so each bulb's brightness is independent of
             // the shared material.
@@ -43,6 +42,8 @@ namespace FaceGym
             }
 
             brightness = mat.GetFloat("_Brightness");
+            // A bulb already full and fired stays so until it fades.
+            isCharing |= brightness < 1;
             // Each call raises the target by accelerator, e.g. brightness 0.2 gives target 0.7, so
             // repeated hits stack toward 1.
             targetBrightness = brightness + accelerator;
