@@ -51,6 +51,7 @@ namespace FaceGym
 
         private void OnEnable()
         {
+            if (StereoRenderer == null) return;
             StereoRenderer.gameObject.SetActive(true);
         }
 

@@ -105,9 +105,8 @@ namespace FaceGym
                 }
                 Avatars.Clear();
 
-                // Assumes the delayed play has already run; stopping before it would act on a null
-                // clip.
-                countDownSound.Stop();
+                // Null until the delayed play has run.
+                if (countDownSound != null) countDownSound.Stop();
                 TimerText.text = string.Empty;
             }
         }
@@ -126,7 +125,7 @@ namespace FaceGym
         {
             if (pm.gameManager.isGamePaused)
             {
-                countDownSound.Pause();
+                if (countDownSound != null) countDownSound.Pause();
                 return;
             }
             if (countDownSound != null)
