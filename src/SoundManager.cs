@@ -100,7 +100,10 @@ namespace FaceGym
 
         public void Pause()
         {
-            audioSource.Pause();
+            if (audioSource != null)
+            {
+                audioSource.Pause();
+            }
         }
         public void UnPause()
         {
@@ -115,6 +118,8 @@ namespace FaceGym
             if (audioSource)
             {
                 audioSource.Stop();
+                // Each Play by name adds a source to the head; its callers stop a copy when done with it.
+                GameObject.Destroy(audioSource);
                 isWaitingInteval = false;
             }
         }
