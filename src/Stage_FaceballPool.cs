@@ -297,16 +297,15 @@ namespace FaceGym
                         }
                         foreach (var index in tempIndices)
                         {
-                            // The lid map is chosen by the mirrored side, not by the loop
-                            // variable, so both passes for Both use the same map.
-                            var eyeLidMapInfos = tempIndex == MyEyeIndex.Left ? pm.avatarManager.EyeLidMapInfos_L : pm.avatarManager.EyeLidMapInfos_R;
+                            // Each pass turns its own eye with that side's lid map.
+                            var eyeLidMapInfos = index == MyEyeIndex.Left ? pm.avatarManager.EyeLidMapInfos_L : pm.avatarManager.EyeLidMapInfos_R;
                             // Gaze target is one unit in front of the head, shifted along the
                             // direction's axis by the ramp.
                             var targetPosition =
                                 Avatars[i].transform.position +
                                 Avatars[i].transform.forward +
                                 (Avatars[i].transform.up * eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.y + Avatars[i].transform.right * eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.x) * accelerator;
-                            Avatars[i].LookAt(edt.MyEyeIndex, targetPosition, new Vector2[] { new Vector2(eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.x * accelerator, eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.y * accelerator) });
+                            Avatars[i].LookAt(index, targetPosition, new Vector2[] { new Vector2(eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.x * accelerator, eyeLidMapInfos[(int)edt.MyEyeDirection].Axis.y * accelerator) });
                         }
                     }
                 }
