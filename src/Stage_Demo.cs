@@ -116,19 +116,19 @@ namespace FaceGym
             {
                 // Push buttons start hidden; the menu button reveals them.
                 pm.pushButtonGenerator.SetVisibility(false);
-                // So does the laser pointer, which a Play by pointer leaves on for the game stages'
-                // buttons.
-                if (pm.stageManager.eyeResult != StageManager.AnipalResult.Success)
-                {
-                    laserPointer.SetActive(false);
-                    pm.controllerTextManager.enabled = true;
-                }
                 sound = pm.soundManager.Play("Ambient", 0.5f);
                 if (pm.stageManager.eyeResult == StageManager.AnipalResult.Success)
                 {
                     // The menu hint is only set with working eye tracking; without it the menu
                     // click also toggles the laser pointer.
                     pm.controllerTextManager.SetControllerText(ControllerTextType.Menu, "[Menu]\nShow Push Buttons");
+                }
+                else
+                {
+                    // The pointer starts hidden with the buttons; a Play by pointer leaves it on
+                    // for the game stages' buttons.
+                    laserPointer.SetActive(false);
+                    pm.controllerTextManager.enabled = true;
                 }
                 pm.controllerTextManager.SetControllerText(ControllerTextType.Grip, "[Grip]\nReset Mirror Position");
                 pm.controllerTextManager.SetControllerText(ControllerTextType.Trigger, "[Trigger]\nSwitch Hand Held Items");
