@@ -4,7 +4,7 @@ namespace FaceGym
 
     public enum Difficulty { Beginner, Standard, Maniac }
 
-    /// <summary>Keys of PropertyManager.Colors; Available (0) reads as on and Disabled (1) as off.</summary>
+    /// <summary>Keys of PropertyManager.Colors; Available reads as on and Disabled as off.</summary>
     public enum ColorIndex { Available, Disabled, Warning, LightBulb }
 
     public enum ControllerTextType { Menu, Grip, Trigger, All }

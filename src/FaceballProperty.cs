@@ -241,7 +241,7 @@ namespace FaceGym
                 {
                     // From Beginner the search steps upward (0, 1, 2, 0); from other levels it
                     // steps downward and wraps (2, 1, 0, 2).
-                    if ((int)difficulty == 0)
+                    if (difficulty == Difficulty.Beginner)
                         tempDifficulty = (tempDifficulty + 1) % 3;
                     else
                         tempDifficulty = (tempDifficulty + 2) % 3;

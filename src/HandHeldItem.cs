@@ -18,7 +18,7 @@ namespace FaceGym
         {
             obj.SetActive(on);
             if (guiText != null)
-                guiText.color = pm.Colors[(ColorIndex)(on ? 0 : 1)];
+                guiText.color = pm.Colors[on ? ColorIndex.Available : ColorIndex.Disabled];
         }
 
         public void UpdateGUI(int index = 0)
