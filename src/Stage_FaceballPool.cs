@@ -139,7 +139,7 @@ namespace FaceGym
             timePast += Time.deltaTime;
 
             // Count the time
-            TimerText.text = string.Format((stageDuration - timePast).ToString("##"));
+            TimerText.text = (stageDuration - timePast).ToString("##");
 
             // Moves to the game once the full duration has elapsed, unpaused time only.
             if (timePast > stageDuration)
@@ -211,38 +211,37 @@ namespace FaceGym
                 {
                     // Collects half the tolerance range of each mouth-corner shape so blinking
                     // below can avoid overriding shapes the target already drives.
-                    float myValue_1 = 0f, myValue_2 = 0f, myValue_3 = 0f, myValue_4 = 0f, myValue_5 = 0f, myValue_6 = 0f;
+                    float upperRightHalfRange = 0f, smileRightHalfRange = 0f, lowerRightHalfRange = 0f, upperLeftHalfRange = 0f, smileLeftHalfRange = 0f, lowerLeftHalfRange = 0f;
                     for (int j = 0; j < FaceballPool[i].LipShapes.Count; j++)
                     {
                         LipShapeThreshold lst = FaceballPool[i].LipShapes[j];
                         // Weight is the centre of the allowed range scaled by the ramp, e.g. range
                         // 0.4 to 0.8 peaks at 0.6; the shape is mirrored with Reverse.
                         Avatars[i].UpdateBlendShapeWeight((lst.MyLipShape.ToMyShape()).Reverse(), ((lst.Range_Min + lst.Range_Max) * 0.5f) * accelerator);
-                        MyLipShape temp = FaceballPool[i].LipShapes[j].MyLipShape;
-                        float factor = (FaceballPool[i].LipShapes[j].Range_Max - FaceballPool[i].LipShapes[j].Range_Min) * 0.5f;
-                        if (temp == MyLipShape.Mouth_Upper_Right)
+                        float halfRange = (lst.Range_Max - lst.Range_Min) * 0.5f;
+                        if (lst.MyLipShape == MyLipShape.Mouth_Upper_Right)
                         {
-                            myValue_1 = factor;
+                            upperRightHalfRange = halfRange;
                         }
-                        else if (temp == MyLipShape.Mouth_Smile_Right)
+                        else if (lst.MyLipShape == MyLipShape.Mouth_Smile_Right)
                         {
-                            myValue_2 = factor;
+                            smileRightHalfRange = halfRange;
                         }
-                        else if (temp == MyLipShape.Mouth_Lower_Right)
+                        else if (lst.MyLipShape == MyLipShape.Mouth_Lower_Right)
                         {
-                            myValue_3 = factor;
+                            lowerRightHalfRange = halfRange;
                         }
-                        else if (temp == MyLipShape.Mouth_Upper_Left)
+                        else if (lst.MyLipShape == MyLipShape.Mouth_Upper_Left)
                         {
-                            myValue_4 = factor;
+                            upperLeftHalfRange = halfRange;
                         }
-                        else if (temp == MyLipShape.Mouth_Smile_Left)
+                        else if (lst.MyLipShape == MyLipShape.Mouth_Smile_Left)
                         {
-                            myValue_5 = factor;
+                            smileLeftHalfRange = halfRange;
                         }
-                        else if (temp == MyLipShape.Mouth_Lower_Left)
+                        else if (lst.MyLipShape == MyLipShape.Mouth_Lower_Left)
                         {
-                            myValue_6 = factor;
+                            lowerLeftHalfRange = halfRange;
                         }
                     }
                     for (int j = 0; j < FaceballPool[i].EyeDirections.Count; j++)
@@ -250,7 +249,7 @@ namespace FaceGym
                         EyeDirectionThreshold edt = FaceballPool[i].EyeDirections[j];
                         // Eye side is swapped because the avatar faces the user, mirroring left
                         // and right.
-                        MyEyeIndex tempIndex = edt.MyEyeIndex == MyEyeIndex.Right ? MyEyeIndex.Left : MyEyeIndex.Right;
+                        MyEyeIndex mirroredIndex = edt.MyEyeIndex == MyEyeIndex.Right ? MyEyeIndex.Left : MyEyeIndex.Right;
                         if (edt.MyEyeDirection == MyEyeDirection.Forward)
                         {
                             continue;
@@ -266,36 +265,36 @@ namespace FaceGym
                             }
                             else
                             {
-                                MyEyeShape tempShape = (tempIndex == MyEyeIndex.Right) ? MyEyeShape.Eye_Right_Blink : MyEyeShape.Eye_Left_Blink;
-                                Avatars[i].UpdateBlendShapeWeight(tempShape.ToMyShape(), accelerator);
-                                if (tempIndex == MyEyeIndex.Left)
+                                MyEyeShape blinkShape = (mirroredIndex == MyEyeIndex.Right) ? MyEyeShape.Eye_Right_Blink : MyEyeShape.Eye_Left_Blink;
+                                Avatars[i].UpdateBlendShapeWeight(blinkShape.ToMyShape(), accelerator);
+                                if (mirroredIndex == MyEyeIndex.Left)
                                 {
                                     // A one-eye blink also raises the same-side mouth corner,
                                     // capped at 0.3 or 0.5, unless that shape's target half-range
                                     // already reaches the cap.
-                                    if(myValue_4 < offsetX) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Upper_Left, weight * offsetX);
-                                    if(myValue_5 < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Smile_Left, weight * 0.5f);
-                                    if(myValue_6 < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Lower_Left, weight * 0.5f);
+                                    if(upperLeftHalfRange < offsetX) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Upper_Left, weight * offsetX);
+                                    if(smileLeftHalfRange < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Smile_Left, weight * 0.5f);
+                                    if(lowerLeftHalfRange < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Lower_Left, weight * 0.5f);
                                 }
                                 else
                                 {
-                                    if(myValue_1 < offsetX) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Upper_Right, weight * offsetX);
-                                    if(myValue_2 < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Smile_Right, weight * 0.5f);
-                                    if(myValue_3 < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Lower_Right, weight * 0.5f);
+                                    if(upperRightHalfRange < offsetX) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Upper_Right, weight * offsetX);
+                                    if(smileRightHalfRange < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Smile_Right, weight * 0.5f);
+                                    if(lowerRightHalfRange < 0.5f) Avatars[i].UpdateBlendShapeWeight(MyShape.Mouth_Lower_Right, weight * 0.5f);
                                 }
                                 continue;
                             }
                         }
-                        List<MyEyeIndex> tempIndices = new List<MyEyeIndex>();
-                        if (edt.MyEyeIndex == MyEyeIndex.Both || tempIndex == MyEyeIndex.Right)
+                        List<MyEyeIndex> eyeIndices = new List<MyEyeIndex>();
+                        if (edt.MyEyeIndex == MyEyeIndex.Both || mirroredIndex == MyEyeIndex.Right)
                         {
-                            tempIndices.Add(MyEyeIndex.Right);
+                            eyeIndices.Add(MyEyeIndex.Right);
                         }
-                        if (edt.MyEyeIndex == MyEyeIndex.Both || tempIndex == MyEyeIndex.Left)
+                        if (edt.MyEyeIndex == MyEyeIndex.Both || mirroredIndex == MyEyeIndex.Left)
                         {
-                            tempIndices.Add(MyEyeIndex.Left);
+                            eyeIndices.Add(MyEyeIndex.Left);
                         }
-                        foreach (var index in tempIndices)
+                        foreach (var index in eyeIndices)
                         {
                             // Each pass turns its own eye with that side's lid map.
                             var eyeLidMapInfos = index == MyEyeIndex.Left ? pm.avatarManager.EyeLidMapInfos_L : pm.avatarManager.EyeLidMapInfos_R;
