@@ -44,8 +44,7 @@ namespace FaceGym
             }
 
             // Check if any of the eyes is valid. 
-            VerboseData eyeData = new VerboseData();
-            SRanipal_Eye_v2.GetVerboseData(out eyeData);
+            SRanipal_Eye_v2.GetVerboseData(out VerboseData eyeData);
             bool LeftEyeValid = eyeData.left.GetValidity(SingleEyeDataValidity.SINGLE_EYE_DATA_GAZE_ORIGIN_VALIDITY);
             bool RightEyeValid = eyeData.right.GetValidity(SingleEyeDataValidity.SINGLE_EYE_DATA_GAZE_ORIGIN_VALIDITY);
             if (!LeftEyeValid && !RightEyeValid)

@@ -96,7 +96,7 @@ namespace FaceGym
                 while (Time.timeSinceLevelLoad - tempTime < pageStayTime)
                 {
                     on = !on;
-                    txt.text = texts[i].Substring(0, texts[i].Length) + (on ? "_" : String.Empty);
+                    txt.text = texts[i] + (on ? "_" : String.Empty);
                     yield return new WaitForSeconds(0.5f);
                 }
             }
@@ -138,7 +138,7 @@ namespace FaceGym
 
             while (accelerator > 0.01f)
             {
-                float num = 1f * Mathf.Sin(accelerator * 90 * Mathf.Deg2Rad);
+                float num = Mathf.Sin(accelerator * 90 * Mathf.Deg2Rad);
                 maskTransform.anchorMin = new Vector2(0, down ? num : 1f - num);
                 // At scrollSpeed 0.5 the progress falls from 1 to 0.01 in about two seconds.
                 accelerator -= scrollSpeed * Time.deltaTime;

@@ -35,11 +35,10 @@ namespace FaceGym
         /// </summary>
         public InputInfo()
         {
-            Dictionary<KeyType, InputDelegate> Actions = new Dictionary<KeyType, InputDelegate>();
+            Actions = new Dictionary<KeyType, InputDelegate>();
             Actions.Add(KeyType.PressDown, PressDown);
             Actions.Add(KeyType.PressUp, PressUp);
             Actions.Add(KeyType.Press, Press);
-            this.Actions = Actions;
         }
 
         /// <summary>
@@ -149,7 +148,7 @@ namespace FaceGym
             if (includeMid & Vector2.Distance(axis, Vector2.zero) < 0.5f)
                 return TouchpadDirection.Mid;
             else if (axis.x == 0)
-                theta = (((axis.y >= 0) ? 90 : -90));
+                theta = axis.y >= 0 ? 90 : -90;
             else
                 theta = Mathf.Atan(axis.y / axis.x) * Mathf.Rad2Deg;
 

@@ -44,12 +44,12 @@ public class LaserPointer : MonoBehaviour
         if (hit.rigidbody == null)
         {
             lineOrigin.localScale = new Vector3(0.5f, 0.5f, lineLength_Default);
-            hitPointRnd.transform.position = lineOrigin.position + (lineOrigin.forward);
+            hitPointRnd.transform.position = lineOrigin.position + lineOrigin.forward;
             return;
         }
 
         // modify hitPoint
-        lineLength_Hit = Vector3.Distance(lineOrigin.transform.position, hit.point) * 100;
+        lineLength_Hit = Vector3.Distance(lineOrigin.position, hit.point) * 100;
 
         lineOrigin.localScale = new Vector3(0.5f, 0.5f, lineLength_Hit);
         hitPointRnd.transform.position = hit.point;

@@ -217,7 +217,7 @@ namespace FaceGym
                         LipShapeThreshold lst = FaceballPool[i].LipShapes[j];
                         // Weight is the centre of the allowed range scaled by the ramp, e.g. range
                         // 0.4 to 0.8 peaks at 0.6; the shape is mirrored with Reverse.
-                        Avatars[i].UpdateBlendShapeWeight((lst.MyLipShape.ToMyShape()).Reverse(), ((lst.Range_Min + lst.Range_Max) * 0.5f) * accelerator);
+                        Avatars[i].UpdateBlendShapeWeight(lst.MyLipShape.ToMyShape().Reverse(), (lst.Range_Min + lst.Range_Max) * 0.5f * accelerator);
                         float halfRange = (lst.Range_Max - lst.Range_Min) * 0.5f;
                         if (lst.MyLipShape == MyLipShape.Mouth_Upper_Right)
                         {

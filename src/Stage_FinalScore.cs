@@ -52,7 +52,7 @@ namespace FaceGym
                 highestRecorded = true;
             }
             var texts = new List<string>() {
-                            pm.faceballProperty.difficulty.ToString() + " Level" + "\nScore: " + (pm.gameManager.score) +
+                            pm.faceballProperty.difficulty.ToString() + " Level" + "\nScore: " + pm.gameManager.score +
                                 (highestRecorded ? "\n(Highest Recorded)" : "\nHighest Recorded: " + highestRecordedScores[(int)pm.faceballProperty.difficulty])
                         };
 
