@@ -11,7 +11,7 @@ namespace FaceGym
 
         private List<PushButton> PushButtons = new List<PushButton>();
         private List<PushButton> PushButtons_Confirm = new List<PushButton>();
-        private List<HandHeldItemIdx> tmpHandHeldItemIdxList;
+        private List<HandHeldItemIdx> handHeldItemIdxList;
 
         public override void StageStart()
         {
@@ -51,7 +51,7 @@ namespace FaceGym
             }
             else
             {
-                pm.handHeldItemManager.EnableHandHeldItems(tmpHandHeldItemIdxList.ToArray());
+                pm.handHeldItemManager.EnableHandHeldItems(handHeldItemIdxList.ToArray());
                 var tmpActions = pm.controllerInputManager.InputInfos[InputType.TriggerClick].Actions;
                 tmpActions[KeyType.PressDown] += HandleTriggerClick;
                 pm.controllerTextManager.enabled = true;
@@ -134,13 +134,13 @@ namespace FaceGym
                 pm.controllerTextManager.SetControllerText(ControllerTextType.Trigger, "[Trigger]\nSwitch Hand Held Items");
                 // Item order here is the order the trigger cycles through; optional items are left
                 // out when their feature or lip tracking is unavailable.
-                tmpHandHeldItemIdxList = new List<HandHeldItemIdx>();
-                if (pm.gameManager.enableEyeBoundVisualizer) tmpHandHeldItemIdxList.Add(HandHeldItemIdx.EyeBoundVisualizer);
-                tmpHandHeldItemIdxList.Add(HandHeldItemIdx.HandHeldMirror);
-                if (pm.stageManager.lipResult == StageManager.AnipalResult.Success) tmpHandHeldItemIdxList.Add(HandHeldItemIdx.LipRenderTexture);
-                tmpHandHeldItemIdxList.Add(HandHeldItemIdx.SwitchAvatar);
-                if (pm.gameManager.enableGameStages) tmpHandHeldItemIdxList.Add(HandHeldItemIdx.DifficultySetting);
-                pm.handHeldItemManager.EnableHandHeldItems(tmpHandHeldItemIdxList.ToArray());
+                handHeldItemIdxList = new List<HandHeldItemIdx>();
+                if (pm.gameManager.enableEyeBoundVisualizer) handHeldItemIdxList.Add(HandHeldItemIdx.EyeBoundVisualizer);
+                handHeldItemIdxList.Add(HandHeldItemIdx.HandHeldMirror);
+                if (pm.stageManager.lipResult == StageManager.AnipalResult.Success) handHeldItemIdxList.Add(HandHeldItemIdx.LipRenderTexture);
+                handHeldItemIdxList.Add(HandHeldItemIdx.SwitchAvatar);
+                if (pm.gameManager.enableGameStages) handHeldItemIdxList.Add(HandHeldItemIdx.DifficultySetting);
+                pm.handHeldItemManager.EnableHandHeldItems(handHeldItemIdxList.ToArray());
                 // Each handler added here is removed in the off branch, keeping subscriptions
                 // balanced across stage starts and ends.
                 var tmpActions = pm.controllerInputManager.InputInfos[InputType.MenuClick].Actions;
