@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FaceGym.Tests
 {
-    /// <summary>One short test a job of the program, driven as the user would drive it.</summary>
+    /// <summary>What the program does, each driven once as the user would drive it.</summary>
     public class JobTests : SceneTest
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace FaceGym.Tests
 {
-    /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+    /// <summary>The rules, branches and error paths beneath what the program does.</summary>
     public class RuleTests : SceneTest
     {
         [Theory]
