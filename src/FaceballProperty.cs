@@ -232,7 +232,7 @@ namespace FaceGym
             List<Faceball> FaceballPresets = new List<Faceball>(FaceballPresetGroups[difficulty]);
             FaceballPool = new List<Faceball>();
             // Tracks which group is being drawn from once the selected one is exhausted.
-            int tempDifficulty = (int)difficulty;
+            int drawnDifficulty = (int)difficulty;
 
             while (FaceballPool.Count < 6)
             {
@@ -242,10 +242,10 @@ namespace FaceGym
                     // From Beginner the search steps upward (0, 1, 2, 0); from other levels it
                     // steps downward and wraps (2, 1, 0, 2).
                     if (difficulty == Difficulty.Beginner)
-                        tempDifficulty = (tempDifficulty + 1) % 3;
+                        drawnDifficulty = (drawnDifficulty + 1) % 3;
                     else
-                        tempDifficulty = (tempDifficulty + 2) % 3;
-                    FaceballPresets = new List<Faceball>(FaceballPresetGroups[(Difficulty)tempDifficulty]);
+                        drawnDifficulty = (drawnDifficulty + 2) % 3;
+                    FaceballPresets = new List<Faceball>(FaceballPresetGroups[(Difficulty)drawnDifficulty]);
                 }
 
                 // With the int overload the upper bound is exclusive, so a list of 4 yields

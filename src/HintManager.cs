@@ -91,9 +91,9 @@ namespace FaceGym
                 }
 
                 bool on = true;
-                float tempTime = Time.timeSinceLevelLoad;
+                float pageShownTime = Time.timeSinceLevelLoad;
                 // Blinks every 0.5 seconds, so the default 2-second stay gives about four toggles.
-                while (Time.timeSinceLevelLoad - tempTime < pageStayTime)
+                while (Time.timeSinceLevelLoad - pageShownTime < pageStayTime)
                 {
                     on = !on;
                     txt.text = texts[i] + (on ? "_" : String.Empty);
