@@ -269,7 +269,7 @@ namespace FaceGym.Example
                 lines.Add("bulb " + bulb.name + Brightness(bulb));
             if (pm.mirror.isActiveAndEnabled)
                 lines.Add("mirror at " + pm.mirror.transform.position + " facing " + pm.mirror.transform.forward);
-            var poolBase = ((GameObject)Field(GameObject.FindObjectOfType<Stage_FaceballPool>(), "Base")).transform;
+            var poolBase = ((GameObject)EngineLoop.GetField(GameObject.FindObjectOfType<Stage_FaceballPool>(), "Base")).transform;
             if (poolBase.gameObject.activeInHierarchy)
                 lines.Add("pool at " + poolBase.position + " facing " + -poolBase.forward);
             var playing = GameObject.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name);
@@ -288,7 +288,7 @@ namespace FaceGym.Example
             {
                 foreach (var side in new[] { "Left", "Right" })
                 {
-                    var p = (EyeBoundProperty)Field(pm.eyeBoundVisualizer, side.ToLower() + "EyeBound");
+                    var p = (EyeBoundProperty)EngineLoop.GetField(pm.eyeBoundVisualizer, side.ToLower() + "EyeBound");
                     lines.Add("eye bound " + side + ": " + (p.valid ? "pupil " + p.pupilImage.rectTransform.anchoredPosition + (p.aligned ? "" : " (warning)") : "not tracked"));
                 }
             }
@@ -319,16 +319,6 @@ namespace FaceGym.Example
         public List<Renderer> Faceballs()
             => GameObject.FindObjectsOfType<Renderer>().Where(r => r.gameObject.name.StartsWith("Faceball") || r.gameObject.name == "GameFaceball")
                 .OrderBy(r => r.transform.localPosition.x).ToList();
-
-        public static object Field(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (field != null) return field.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
 
         private static string Brightness(LightBulb bulb)
             => bulb.mat == null || bulb.mat.GetFloat("_Brightness") == 0 ? "" : " brightness " + bulb.mat.GetFloat("_Brightness").ToString("0.00");

@@ -144,8 +144,8 @@ namespace FaceGym.Tests
         public void EyeBoundVisualizer_ShowsEachPupilOrAnUntrackedEye()
         {
             Load();
-            var left = (EyeBoundProperty)Scene.Field(pm.eyeBoundVisualizer, "leftEyeBound");
-            var right = (EyeBoundProperty)Scene.Field(pm.eyeBoundVisualizer, "rightEyeBound");
+            var left = (EyeBoundProperty)EngineLoop.GetField(pm.eyeBoundVisualizer, "leftEyeBound");
+            var right = (EyeBoundProperty)EngineLoop.GetField(pm.eyeBoundVisualizer, "rightEyeBound");
             Headset.LeftPupil = new Vector2(0.1f, 0);
             Headset.RightPupil = new Vector2(0.5f, -0.5f);
             scene.Frames(1);

@@ -143,7 +143,7 @@ namespace FaceGym.Tests
         {
             Load();
             pm.hintManager.gameObject.SetActive(true);
-            var mask = (RectTransform)Scene.Field(pm.hintManager, "maskTransform");
+            var mask = (RectTransform)EngineLoop.GetField(pm.hintManager, "maskTransform");
             bool down = false, up = false;
             pm.hintManager.ScrollDown(() => down = true);
             scene.Seconds(1);

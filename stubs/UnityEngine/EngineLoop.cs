@@ -104,14 +104,17 @@ public static class EngineLoop
         }
     }
 
-    // Sets an instance field by name (any visibility, base types searched), as scene loading does.
-    public static void SetField(object target, string fieldName, object value)
+    // Sets or gets an instance field by name (any visibility, base types searched), as scene loading does.
+    public static void SetField(object target, string fieldName, object value) => FindField(target, fieldName).SetValue(target, value);
+
+    public static object GetField(object target, string fieldName) => FindField(target, fieldName).GetValue(target);
+
+    private static FieldInfo FindField(object target, string fieldName)
     {
         var t = target.GetType();
         while (t != null && t.GetField(fieldName, Declared) == null)
             t = t.BaseType;
-        var field = t?.GetField(fieldName, Declared) ?? throw new MissingFieldException(target.GetType().FullName + " has no field '" + fieldName + "'.");
-        field.SetValue(target, value);
+        return t?.GetField(fieldName, Declared) ?? throw new MissingFieldException(target.GetType().FullName + " has no field '" + fieldName + "'.");
     }
 
     internal static void Register(GameObject go)
